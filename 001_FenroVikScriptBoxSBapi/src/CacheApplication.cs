@@ -331,5 +331,146 @@ namespace FenroVik.ScriptBox.SBapi
     startDelay = value;
    }
   }
+  /// <summary>
+  /// Type names Validation.ValidateSetting compares.
+  /// </summary>
+  public static string ErrorMsg
+  {
+   get
+   {
+    return "String";
+   }
+  }
+  public static string ErrorNum
+  {
+   get
+   {
+    return "Int32";
+   }
+  }
+  public static string ErrorBool
+  {
+   get
+   {
+    return "Boolean";
+   }
+  }
+  public static string True
+  {
+   get
+   {
+    return bool.TrueString;
+   }
+  }
+  /// <summary>
+  /// Setting names read by Core.CopyConfigSettings.
+  /// </summary>
+  public static string AppClass
+  {
+   get
+   {
+    return "Class";
+   }
+  }
+  public static string AppCpu
+  {
+   get
+   {
+    return "CpuThrottle";
+   }
+  }
+  public static string AppMemory
+  {
+   get
+   {
+    return "KeepInMemory";
+   }
+  }
+  public static string AppThreads
+  {
+   get
+   {
+    return "MaxThreads";
+   }
+  }
+  public static string AppNamespace
+  {
+   get
+   {
+    return "Namespace";
+   }
+  }
+  public static string AppDelay
+  {
+   get
+   {
+    return "StartDelay";
+   }
+  }
+  public static string AppLogLevel
+  {
+   get
+   {
+    return "MessageLevel";
+   }
+  }
+  /// <summary>
+  /// System states: the dispatcher runs scripts while the state is SysActive.
+  /// </summary>
+  public static string SysActive
+  {
+   get
+   {
+    return "waiting";
+   }
+  }
+  public static string SysStopped
+  {
+   get
+   {
+    return "stopped";
+   }
+  }
+  /// <summary>
+  /// Display modes; the console one is the starting mode.
+  /// </summary>
+  public static string UsrConsoleMode
+  {
+   get
+   {
+    return StringTable.y(-2123329931);
+   }
+  }
+  public static string UsrExpressMode
+  {
+   get
+   {
+    return "express";
+   }
+  }
+  /// <summary>
+  /// File types LoadXmlFile reads as an assembly list and as settings.
+  /// </summary>
+  public static string DataFolder
+  {
+   get
+   {
+    return StringTable.y(-2123331480);
+   }
+  }
+  public static string ConfigFolder
+  {
+   get
+   {
+    return StringTable.y(-2123330065);
+   }
+  }
+  public static string DatetimeDisplay
+  {
+   get
+   {
+    return Validation.GetDateTime;
+   }
+  }
  }
 }

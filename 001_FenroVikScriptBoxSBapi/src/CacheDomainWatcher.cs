@@ -21,6 +21,14 @@ namespace FenroVik.ScriptBox.SBapi
    private string script;
    private DateTime started;
    private int runtime;
+   internal AppDomain bv() { return domain; }
+   internal void bv(AppDomain theDomain) { domain = theDomain; }
+   internal string bw() { return script; }
+   internal void bv(string theScript) { script = theScript; }
+   internal DateTime bx() { return started; }
+   internal void bv(DateTime theStart) { started = theStart; }
+   internal int bz() { return runtime; }
+   internal void bv(int theRuntime) { runtime = theRuntime; }
   }
   /// <summary>
   /// All members share this lock with a 5 second wait; a timeout gives the default result and no

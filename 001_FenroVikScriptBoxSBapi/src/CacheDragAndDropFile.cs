@@ -16,6 +16,10 @@ namespace FenroVik.ScriptBox.SBapi
   {
    private string fileName;
    private string runtime;
+   internal string ce() { return fileName; }
+   internal void ce(string theName) { fileName = theName; }
+   internal string cf() { return runtime; }
+   internal void cf(string theRuntime) { runtime = theRuntime; }
   }
   private static volatile object syncRoot = new object();
   private static List<CacheDragAndDropFile.FileEntry> entries = new List<CacheDragAndDropFile.FileEntry>(500);

@@ -12,6 +12,10 @@ namespace FenroVik.ScriptBox.SBapi
   {
    private string timestamp;
    private string text;
+   internal string ck() { return timestamp; }
+   internal void ck(string theTimestamp) { timestamp = theTimestamp; }
+   internal string cl() { return text; }
+   internal void cl(string theText) { text = theText; }
   }
   /// <summary>
   /// Keeps at most 500 messages; the oldest is removed once the count goes above that.

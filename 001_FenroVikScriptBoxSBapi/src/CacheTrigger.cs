@@ -16,6 +16,15 @@ namespace FenroVik.ScriptBox.SBapi
             private string dj;
             private int dk;
             private bool dl;
+
+            internal string dm() { return di; }
+            internal void dm(string theTrigger) { di = theTrigger; }
+            internal string dn() { return dj; }
+            internal void dn(string theScript) { dj = theScript; }
+            internal int dp() { return dk; }
+            internal void dm(int runtime) { dk = runtime; }
+            internal bool dq() { return dl; }
+            internal void dm(bool isFired) { dl = isFired; }
         }
 
         #endregion

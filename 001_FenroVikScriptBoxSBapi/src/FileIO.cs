@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace FenroVik.ScriptBox.SBapi
 {
-	using y = a;
+	using y = StringTable;
 
 	/// <summary>
 	/// Handler for Script File Function Calls

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 
 namespace FenroVik.ScriptBox.SBapi
 {
-	using y = a;
+	using y = StringTable;
 
     /// <summary>
     /// Handler for File and folder functions

@@ -218,3 +218,23 @@ namespace FenroVik.ScriptBox.SBapi
         #endregion
         }
     }
+
+namespace FenroVik.ScriptBox.SBapi
+    {
+    /// <remarks>Default COM interfaces of the SB_ classes</remarks>
+    public interface ISetting
+        {
+        }
+
+    public interface IScriptSetting
+        {
+        }
+
+    public interface ISystem
+        {
+        }
+
+    public interface ITrigger
+        {
+        }
+    }

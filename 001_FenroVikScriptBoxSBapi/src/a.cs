@@ -27,6 +27,8 @@ namespace FenroVik.ScriptBox.SBapi
 
 
         private const int s_iMaxCacheSize = 500;
+        private const string s_strMaxThreadsName = "maxthreads";
+        private const string s_strDisplayMode = "displaymode";
 
 
         private sealed class SettingEntry { public string Name; public string Value; }
@@ -279,6 +281,7 @@ namespace FenroVik.ScriptBox.SBapi
 
 
         private const int s_iMaxCacheSize = 500;
+        private const string s_strAllDot = "*.*";
 
 
         private sealed class ScriptSettingEntry { public string Script; public string Name; public string Value; }
@@ -501,6 +504,10 @@ namespace FenroVik.ScriptBox.SBapi
     {
         #region fields
         static volatile Object s_lockThis = new Object();
+        private const string s_strOff = "Off";
+        private const string s_strPaused = "Paused";
+        private const string s_strRunning = "Running";
+        private const string s_strStop = "Stop";
 
 
         /// <summary>

@@ -49,7 +49,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019826), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019826), ex);
         }
 
         return result;
@@ -69,7 +69,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019786), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019786), ex);
         }
     }
     /// <summary>
@@ -83,7 +83,7 @@ public static class GridLoader
             if (!Monitor.TryEnter(syncRoot, 5000)) { return; }
             if (!string.IsNullOrEmpty(name) && grid != null)
             {
-                if (name == StringResolver.GetString(-1930024574))
+                if (name == StringTable.y(-1930024574))
                 {
                     if (assemblyGrid != null)
                     {
@@ -95,7 +95,7 @@ public static class GridLoader
                         assemblyGrid = grid;
                     }
                 }
-                else if (name == StringResolver.GetString(-1930024525))
+                else if (name == StringTable.y(-1930024525))
                 {
                     if (messageGrid != null)
                     {
@@ -107,7 +107,7 @@ public static class GridLoader
                         messageGrid = grid;
                     }
                 }
-                else if (name == StringResolver.GetString(-1930024484))
+                else if (name == StringTable.y(-1930024484))
                 {
                     if (settingGrid != null)
                     {
@@ -119,7 +119,7 @@ public static class GridLoader
                         settingGrid = grid;
                     }
                 }
-                else if (name == StringResolver.GetString(-1930024543))
+                else if (name == StringTable.y(-1930024543))
                 {
                     if (scriptGrid != null)
                     {
@@ -131,7 +131,7 @@ public static class GridLoader
                         scriptGrid = grid;
                     }
                 }
-                else if (name == StringResolver.GetString(-1930024502))
+                else if (name == StringTable.y(-1930024502))
                 {
                     if (scriptSettingGrid != null)
                     {
@@ -148,7 +148,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019746), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019746), ex);
         }
     }
     private static void FillAssemblyGrid()
@@ -162,7 +162,7 @@ public static class GridLoader
                 return;
             assemblyGrid.RowHeadersWidth = 25;
             // The column is added only once, so repeated loads reuse it.
-            if (assemblyGrid.Columns.Count == 0) { assemblyGrid.Columns.Add(StringResolver.GetString(-1930019718), string.Empty); }
+            if (assemblyGrid.Columns.Count == 0) { assemblyGrid.Columns.Add(StringTable.y(-1930019718), string.Empty); }
             for (int index = 0; index < items.Count; index++)
             {
                 assemblyGrid.Rows.Add();
@@ -171,7 +171,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019729), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019729), ex);
         }
     }
     private static void FillMessageGrid()
@@ -182,7 +182,7 @@ public static class GridLoader
             if (items.Count <= 0)
                 return;
             messageGrid.RowHeadersWidth = 25;
-            if (messageGrid.Columns.Count == 0) { messageGrid.Columns.Add(StringResolver.GetString(-1930019400), string.Empty); }
+            if (messageGrid.Columns.Count == 0) { messageGrid.Columns.Add(StringTable.y(-1930019400), string.Empty); }
             for (int index = 0; index < items.Count; index++)
             {
                 messageGrid.Rows.Add();
@@ -191,7 +191,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019414), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019414), ex);
         }
     }
     private static void FillScriptGrid()
@@ -202,7 +202,7 @@ public static class GridLoader
             if (items.Count <= 0)
                 return;
             scriptGrid.RowHeadersWidth = 25;
-            if (scriptGrid.Columns.Count == 0) { scriptGrid.Columns.Add(StringResolver.GetString(-1930019387), string.Empty); }
+            if (scriptGrid.Columns.Count == 0) { scriptGrid.Columns.Add(StringTable.y(-1930019387), string.Empty); }
             for (int index = 0; index < items.Count; index++)
             {
                 scriptGrid.Rows.Add();
@@ -211,7 +211,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019340), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019340), ex);
         }
     }
     private static void FillSettingGrid()
@@ -222,7 +222,7 @@ public static class GridLoader
             if (items.Count <= 0)
                 return;
             settingGrid.RowHeadersWidth = 25;
-            if (settingGrid.Columns.Count == 0) { settingGrid.Columns.Add(StringResolver.GetString(-1930019572), string.Empty); }
+            if (settingGrid.Columns.Count == 0) { settingGrid.Columns.Add(StringTable.y(-1930019572), string.Empty); }
             for (int index = 0; index < items.Count; index++)
             {
                 settingGrid.Rows.Add();
@@ -231,7 +231,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019522), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019522), ex);
         }
     }
     private static void FillScriptSettingGrid()
@@ -242,7 +242,7 @@ public static class GridLoader
             if (items.Count <= 0)
                 return;
             scriptSettingGrid.RowHeadersWidth = 25;
-            if (scriptSettingGrid.Columns.Count == 0) { scriptSettingGrid.Columns.Add(StringResolver.GetString(-1930019572), string.Empty); }
+            if (scriptSettingGrid.Columns.Count == 0) { scriptSettingGrid.Columns.Add(StringTable.y(-1930019572), string.Empty); }
             for (int index = 0; index < items.Count; index++)
             {
                 scriptSettingGrid.Rows.Add();
@@ -251,7 +251,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019511), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019511), ex);
         }
     }
     /// <summary>
@@ -264,35 +264,35 @@ public static class GridLoader
             // Clearing first leaves the list empty for the purge, send and file commands. The list
             // commands replace the collection with the one returned by the service.
             items.Clear();
-            if (command == StringResolver.GetString(-1930023402))
+            if (command == StringTable.y(-1930023402))
             {
-                SBapi.SB_Message.Purge(StringResolver.GetString(-1930019482));
+                SBapi.SB_Message.Purge(StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023671))
+            else if (command == StringTable.y(-1930023671))
             {
-                SBapi.SB_Script.Send(arguments[0], StringResolver.GetString(-1930019482));
+                SBapi.SB_Script.Send(arguments[0], StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023624))
+            else if (command == StringTable.y(-1930023624))
             {
-                items = SBapi.SB_System.GetAssemblyList(StringResolver.GetString(-1930019482));
+                items = SBapi.SB_System.GetAssemblyList(StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023633))
+            else if (command == StringTable.y(-1930023633))
             {
-                items = SBapi.SB_System.GetMessageList(StringResolver.GetString(-1930019482));
+                items = SBapi.SB_System.GetMessageList(StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023611))
+            else if (command == StringTable.y(-1930023611))
             {
-                items = SBapi.SB_System.GetScriptList(StringResolver.GetString(-1930019482));
+                items = SBapi.SB_System.GetScriptList(StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023600))
+            else if (command == StringTable.y(-1930023600))
             {
-                items = SBapi.SB_System.GetSettingList(StringResolver.GetString(-1930019482));
+                items = SBapi.SB_System.GetSettingList(StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023561))
+            else if (command == StringTable.y(-1930023561))
             {
-                items = SBapi.SB_ScriptSetting.GetSettingList(arguments[0], StringResolver.GetString(-1930019482));
+                items = SBapi.SB_ScriptSetting.GetSettingList(arguments[0], StringTable.y(-1930019482));
             }
-            else if (command == StringResolver.GetString(-1930023655))
+            else if (command == StringTable.y(-1930023655))
             {
                 SBapi.FileIoInternal.ProcessFiles(arguments);
             }
@@ -301,7 +301,7 @@ public static class GridLoader
         {
             // The exception is logged and not rethrown, so the completion handler still runs with
             // whatever the list holds.
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019182), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019182), ex);
         }
     }
     /// <summary>
@@ -312,25 +312,25 @@ public static class GridLoader
     {
         try
         {
-            if (!(command == StringResolver.GetString(-1930023402)) && !(command == StringResolver.GetString(-1930023671)))
+            if (!(command == StringTable.y(-1930023402)) && !(command == StringTable.y(-1930023671)))
             {
-                if (command == StringResolver.GetString(-1930023624))
+                if (command == StringTable.y(-1930023624))
                 {
                     FillAssemblyGrid();
                 }
-                else if (command == StringResolver.GetString(-1930023633))
+                else if (command == StringTable.y(-1930023633))
                 {
                     FillMessageGrid();
                 }
-                else if (command == StringResolver.GetString(-1930023611))
+                else if (command == StringTable.y(-1930023611))
                 {
                     FillScriptGrid();
                 }
-                else if (command == StringResolver.GetString(-1930023561))
+                else if (command == StringTable.y(-1930023561))
                 {
                     FillScriptSettingGrid();
                 }
-                else if (command == StringResolver.GetString(-1930023600))
+                else if (command == StringTable.y(-1930023600))
                 {
                     FillSettingGrid();
                 }
@@ -343,7 +343,7 @@ public static class GridLoader
         }
         catch (Exception ex)
         {
-            SBapi.FileIO.SystemExceptionLog(StringResolver.GetString(-1930019163), ex);
+            SBapi.FileIO.SystemExceptionLog(StringTable.y(-1930019163), ex);
         }
     }
     private static void StartWorker()
@@ -361,7 +361,7 @@ public static class GridLoader
         {
             // A job starts only when none is running and the local message bus status matches the
             // expected value.
-            if (!IsReady() && SBapi.CacheApplication.LocalMsgBusStatus == StringResolver.GetString(-1930023761))
+            if (!IsReady() && SBapi.CacheApplication.LocalMsgBusStatus == StringTable.y(-1930023761))
             {
                 // The request must hold at least two elements: the command first, then its single
                 // argument.
