@@ -61,9 +61,11 @@ namespace FenroVik.ScriptBox.SBapi
                     theChannel.ListenBacklog = 20;
                     theChannel.TransactionFlow = false;
                     theChannel.PortSharingEnabled = false;
-                    theChannel.ReliableSession.Enabled = true;
+                    if (theChannel.ReliableSession != null)
+                        theChannel.ReliableSession.Enabled = true;
                     theChannel.TransferMode = TransferMode.Buffered;
-                    theChannel.ReliableSession.InactivityTimeout = TimeSpan.FromMinutes(10);
+                    if (theChannel.ReliableSession != null)
+                        theChannel.ReliableSession.InactivityTimeout = TimeSpan.FromMinutes(10);
                     theChannel.ReceiveTimeout = new TimeSpan(0, 0, 10);
                     theChannel.SendTimeout = new TimeSpan(0, 0, 10);
                     theChannel.OpenTimeout = new TimeSpan(0, 0, 10);
@@ -521,7 +523,8 @@ namespace FenroVik.ScriptBox.SBapi
                 theChannel.Security.Mode = SecurityMode.Transport;
                 theChannel.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
                 theChannel.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
-                theChannel.ReliableSession.Enabled = true;
+                if (theChannel.ReliableSession != null)
+                    theChannel.ReliableSession.Enabled = true;
             }
             catch (Exception ex)
             {

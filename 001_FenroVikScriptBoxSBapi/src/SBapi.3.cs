@@ -241,7 +241,7 @@ namespace FenroVik.ScriptBox.SBapi
                     CacheMessage.Add("executing script: " + Path.GetFileNameWithoutExtension(theFile)
                         + "." + theModule + internalDomainNumber, false);
                     // then we use that to set up a Loader handler in the new domain
-                    Loader loader = (Loader)domain.CreateInstance("Loader", "Loader").Unwrap(); // a refelction method
+                    Loader loader = (Loader)domain.CreateInstance(typeof(Loader).Assembly.FullName, typeof(Loader).FullName).Unwrap(); // a refelction method
                     IRemoteInterface handle = (IRemoteInterface)loader.Create(theFile + internalDomainNumber + ".dll", CacheApplication.Namespace + "." + CacheApplication.Class, null);
                     // a final check that the script file has loaded correctly means the script can be executed
                     if (handle == null)
