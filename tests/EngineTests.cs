@@ -24,4 +24,39 @@ public class EngineTests
             Assert.Contains("cache added script setting, name=Hello, value=Hello done", output);
         }
     }
+
+    [Fact]
+    public void ScriptFunctionsReachTheEngine()
+    {
+        string target = Engine.Script("Target.cs", "Console.WriteLine(\"Target ran\");\nreturn \"ran\";");
+        string put = Engine.Script("Put.cs", "return 1;");
+        string shared = Path.Combine(Path.GetTempPath(), "sbapi-tests-shared");
+        Directory.CreateDirectory(shared + "_2123333597");
+        File.WriteAllText(Path.Combine(shared + "_2123333597", "Put.cs"), "// the shared cache's older copy");
+        File.SetLastWriteTime(Path.Combine(shared + "_2123333597", "Put.cs"), new System.DateTime(2020, 1, 1));
+        string longRun = Engine.Script("Long.cs", "Thread.Sleep(60000);\nreturn \"finished\";");
+        string control = Engine.Script("Control.cs", @"
+            Core.SBStartup(CacheApplication.UsrExpressMode);
+            bool running = false, stopped = false;
+            for (int i = 0; i < 60 && !running; i++) { running = SB_Script.IsRunning(""Long.cs"", ""server""); Thread.Sleep(250); }
+            bool killed = SB_Script.Kill(""Long.cs"", ""server"");
+            for (int i = 0; i < 60 && !stopped; i++) { stopped = !SB_Script.IsRunning(""Long.cs"", ""server""); Thread.Sleep(250); }
+            bool sent = SB_Script.Send(@""" + put + @""", ""server"");
+            bool exists = SB_Script.Exists(""Put.cs"", ""server"");
+            SB_Setting.Send(""_2123333105"", @""" + shared + @""", ""server"");
+            bool isNew = SB_Script.NewScript(""Put.cs"", ""server"");
+            bool deleted = SB_Script.Delete(""Put.cs"", ""server"");
+            bool gone = !SB_Script.Exists(""Put.cs"", ""server"");
+            bool run = SB_Script.RunScript(@""" + target + @""", 0, ""server"");
+            Console.WriteLine(""Control: running="" + running + "", killed="" + killed + "", stopped="" + stopped + "", sent="" + sent
+                + "", exists="" + exists + "", new="" + isNew + "", deleted="" + deleted + "", gone="" + gone + "", run="" + run);
+            return ""done"";");
+        using (Engine engine = new Engine("console", longRun, control))
+        {
+            string output = engine.WaitFor("Target ran", "name=Control, value=done");
+            Assert.Contains("Control: running=True, killed=True, stopped=True, sent=True, exists=True, new=True, deleted=True, gone=True, run=True", output);
+            Assert.Contains("Target ran", output);
+            Assert.DoesNotContain("value=finished", output);
+        }
+    }
 }
