@@ -61,12 +61,18 @@ public sealed class Engine : IDisposable
     /// <summary>Writes a C# script whose entry class is the one the shipped settings name.</summary>
     public static string Script(string name, string body)
     {
+        return ScriptFile(name, "using System;\nusing System.Threading;\nusing FenroVik.ScriptBox.SBapi;\n"
+            + "namespace ScriptBox { public class Script : MarshalByRefObject, IRemoteInterface {\n"
+            + "public object Main(object[] parameters) {\n" + body + "\n} } }\n");
+    }
+
+    /// <summary>Writes a script file in the tests' own folder; gives its full path.</summary>
+    public static string ScriptFile(string name, string text)
+    {
         string folder = Path.Combine(Path.GetTempPath(), "sbapi-tests");
         Directory.CreateDirectory(folder);
         string path = Path.Combine(folder, name);
-        File.WriteAllText(path, "using System;\nusing System.Threading;\nusing FenroVik.ScriptBox.SBapi;\n"
-            + "namespace ScriptBox { public class Script : MarshalByRefObject, IRemoteInterface {\n"
-            + "public object Main(object[] parameters) {\n" + body + "\n} } }\n");
+        File.WriteAllText(path, text);
         return path;
     }
 

@@ -59,4 +59,21 @@ public class EngineTests
             Assert.DoesNotContain("value=finished", output);
         }
     }
+
+    [Fact]
+    public void VbScriptRunsAndItsResultIsStored()
+    {
+        string script = Engine.ScriptFile("VbJob.vb", "Namespace ScriptBox\nPublic Class Script\nInherits System.MarshalByRefObject\nImplements FenroVik.ScriptBox.SBapi.IRemoteInterface\n"
+            + "Public Function Main(parameters As Object()) As Object Implements FenroVik.ScriptBox.SBapi.IRemoteInterface.Main\nReturn 6 * 7\nEnd Function\nEnd Class\nEnd Namespace\n");
+        using (Engine engine = new Engine("console", script))
+            Assert.Contains("cache added script setting, name=VbJob, value=42", engine.WaitFor("name=VbJob"));
+    }
+
+    [Fact]
+    public void VbCompileErrorGivesTheCompilersLineAndText()
+    {
+        string script = Engine.ScriptFile("VbBad.vb", "Namespace ScriptBox\nPublic Class Script\nPublic Function Main() As Object\nReturn Undefined\nEnd Function\nEnd Class\nEnd Namespace\n");
+        using (Engine engine = new Engine("console", script))
+            Assert.Contains("Line: 4 File: VbBad.vb Error: 'Undefined' is not declared.", engine.WaitFor("File: VbBad.vb"));
+    }
 }
