@@ -28,31 +28,31 @@ public class RuleTests
     }
 
     [Fact]
-    public void Validation()
+    public void ValidationRules()
     {
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("text", CacheApplication.ErrorMsg));
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("12", CacheApplication.ErrorNum));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("twelve", CacheApplication.ErrorNum));
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("False", CacheApplication.ErrorBool));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("no", CacheApplication.ErrorBool));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.ValidateSetting("text", "Double"));
+        Assert.True(Validation.ValidateSetting("text", CacheApplication.ErrorMsg));
+        Assert.True(Validation.ValidateSetting("12", CacheApplication.ErrorNum));
+        Assert.False(Validation.ValidateSetting("twelve", CacheApplication.ErrorNum));
+        Assert.True(Validation.ValidateSetting("False", CacheApplication.ErrorBool));
+        Assert.False(Validation.ValidateSetting("no", CacheApplication.ErrorBool));
+        Assert.False(Validation.ValidateSetting("text", "Double"));
 
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.CheckInt(0, 0, 9999));
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.CheckInt(9999, 0, 9999));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckInt(10000, 0, 9999));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckInt(-1, 0, 9999));
+        Assert.True(Validation.CheckInt(0, 0, 9999));
+        Assert.True(Validation.CheckInt(9999, 0, 9999));
+        Assert.False(Validation.CheckInt(10000, 0, 9999));
+        Assert.False(Validation.CheckInt(-1, 0, 9999));
 
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.CheckString(new string('x', 200), 200));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckString(new string('x', 201), 200));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckString(string.Empty, 200));
+        Assert.True(Validation.CheckString(new string('x', 200), 200));
+        Assert.False(Validation.CheckString(new string('x', 201), 200));
+        Assert.False(Validation.CheckString(string.Empty, 200));
 
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.CheckChannel("Server"));
-        Assert.True(FenroVik.ScriptBox.SBapi.Validation.CheckChannel("client"));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckChannel("scriptbox"));
-        Assert.False(FenroVik.ScriptBox.SBapi.Validation.CheckChannel(null));
+        Assert.True(Validation.CheckChannel("Server"));
+        Assert.True(Validation.CheckChannel("client"));
+        Assert.False(Validation.CheckChannel("scriptbox"));
+        Assert.False(Validation.CheckChannel(null));
 
         Assert.Equal(Path.Combine(Application.StartupPath + "\\bin", "Job.cs"),
-            FenroVik.ScriptBox.SBapi.Validation.ValidateFullScriptPath("/any/folder/Job.cs"));
+            Validation.ValidateFullScriptPath("/any/folder/Job.cs"));
     }
 
     [Fact]
