@@ -48,13 +48,15 @@ public class EngineTests
             bool deleted = SB_Script.Delete(""Put.cs"", ""server"");
             bool gone = !SB_Script.Exists(""Put.cs"", ""server"");
             bool run = SB_Script.RunScript(@""" + target + @""", 0, ""server"");
+            bool logged = SB_System.AppendLog(""Control.log"", ""bare name line"", ""server"");
             Console.WriteLine(""Control: running="" + running + "", killed="" + killed + "", stopped="" + stopped + "", sent="" + sent
-                + "", exists="" + exists + "", new="" + isNew + "", deleted="" + deleted + "", gone="" + gone + "", run="" + run);
+                + "", exists="" + exists + "", new="" + isNew + "", deleted="" + deleted + "", gone="" + gone + "", run="" + run + "", logged="" + logged);
             return ""done"";");
         using (Engine engine = new Engine("console", longRun, control))
         {
             string output = engine.WaitFor("Target ran", "name=Control, value=done");
-            Assert.Contains("Control: running=True, killed=True, stopped=True, sent=True, exists=True, new=True, deleted=True, gone=True, run=True", output);
+            Assert.Contains("Control: running=True, killed=True, stopped=True, sent=True, exists=True, new=True, deleted=True, gone=True, run=True, logged=True", output);
+            Assert.Contains("bare name line", File.ReadAllText(Path.Combine(Engine.Root, "build", "SBapi_2123332658", "Control.log")));
             Assert.Contains("Target ran", output);
             Assert.DoesNotContain("value=finished", output);
         }
