@@ -76,6 +76,16 @@ public sealed class Engine : IDisposable
         return path;
     }
 
+    /// <summary>Gives what a call returns on a thread of its own, which waits for a lock that this thread kept.</summary>
+    public static T OnAnotherThread<T>(Func<T> call)
+    {
+        T result = default(T);
+        Thread thread = new Thread(() => result = call());
+        thread.Start();
+        thread.Join();
+        return result;
+    }
+
     /// <summary>Serves the engine's bus in this process, the way Core.SBStartup does.</summary>
     public static void StartBus()
     {

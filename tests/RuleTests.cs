@@ -119,6 +119,25 @@ public class RuleTests
     }
 
     [Fact]
+    public void CachesKeepNoLockAfterAFailedRead()
+    {
+        CacheDragAndDropFile.Purge();
+        CacheDragAndDropFile.Get();
+        Assert.True(Engine.OnAnotherThread(() => CacheDragAndDropFile.Add("/jobs/Next.cs", 0)));
+        CacheDragAndDropFile.Purge();
+
+        // The watcher reads the name of a domain that is already unloaded.
+        AppDomain domain = AppDomain.CreateDomain("gone");
+        CacheDomainWatcher.Add(domain, "Gone.cs", 0);
+        AppDomain.Unload(domain);
+        Assert.Empty(CacheDomainWatcher.GetList);
+        Assert.True(Engine.OnAnotherThread(() => CacheDomainWatcher.IsRunning("Gone.cs")));
+        CacheDomainWatcher.RemoveDomain(domain);
+        Assert.False(CacheDomainWatcher.IsRunning("Gone.cs"));
+        Assert.True(Engine.OnAnotherThread(() => { CacheDomainWatcher.Add(AppDomain.CurrentDomain, "Here.cs", 0); return CacheDomainWatcher.RemoveDomain(AppDomain.CurrentDomain); }));
+    }
+
+    [Fact]
     public void MessagesKeepTheNewest500AndLocalOnesOnlyAtMessageLevel()
     {
         CacheMessage.Purge();

@@ -115,12 +115,16 @@ namespace FenroVik.ScriptBox.SBapi
      {
       foreach (CacheDomainWatcher.DomainEntry entry in entries)
        theResult.Add(entry.bw() + entry.bv().FriendlyName.ToString(CultureInfo.CurrentCulture));
-      Monitor.Exit(syncRoot);
      }
     }
     catch (Exception ex)
     {
      FileIO.SystemExceptionLog(StringTable.y(-2123331279), ex);
+    }
+    finally
+    {
+     if (Monitor.IsEntered(syncRoot))
+      Monitor.Exit(syncRoot);
     }
     return theResult;
    }
@@ -204,12 +208,16 @@ namespace FenroVik.ScriptBox.SBapi
        }
       }
      }
-     Monitor.Exit(syncRoot);
     }
    }
    catch (Exception ex)
    {
     FileIO.SystemExceptionLog(StringTable.y(-2123331152), ex);
+   }
+   finally
+   {
+    if (Monitor.IsEntered(syncRoot))
+     Monitor.Exit(syncRoot);
    }
    return theResult;
   }

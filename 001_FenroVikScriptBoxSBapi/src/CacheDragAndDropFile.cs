@@ -95,11 +95,15 @@ namespace FenroVik.ScriptBox.SBapi
     theResult[0] = entry.ce();
     theResult[1] = entry.cf();
     entries.RemoveAt(0);
-    Monitor.Exit(syncRoot);
    }
    catch (Exception ex)
    {
     FileIO.SystemExceptionLog(StringTable.y(-2123331684), ex);
+   }
+   finally
+   {
+    if (Monitor.IsEntered(syncRoot))
+     Monitor.Exit(syncRoot);
    }
    return theResult;
   }

@@ -78,8 +78,6 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
@@ -89,6 +87,13 @@ namespace FenroVik.ScriptBox.SBapi
                 // therefore means a timeout or rejected input, never a thrown error.
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Delete", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -133,14 +138,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.GetSettingList", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -182,14 +192,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Purge", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -233,14 +248,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Receive", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -291,14 +311,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Send", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;

@@ -60,7 +60,7 @@ namespace FenroVik.ScriptBox.SBapi
                                 // Only the plain "scriptbox" location mirrors changes into the
                                 // local cache. "scriptbox.debug" and remote locations change only
                                 // the service.
-                                if (location.ToLower(CultureInfo.CurrentCulture) == "scriptbox")
+                                if (location.ToLower(CultureInfo.InvariantCulture) == "scriptbox")
                                 {
                                     // The cache entry is removed before the service call. If the
                                     // call then returns false or throws, the local cache and the
@@ -76,14 +76,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Delete", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -126,14 +131,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Receive", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -172,10 +182,10 @@ namespace FenroVik.ScriptBox.SBapi
                             {
                                 if (Validation.CheckChannel(location))
                                 {
-                                    // The comparison is made after lowercasing with the current
+                                    // The comparison is made after lowercasing with the invariant
                                     // culture, so "ScriptBox" and "SCRIPTBOX" both reach the
                                     // cache.
-                                    if (location.ToLower(CultureInfo.CurrentCulture) == "scriptbox")
+                                    if (location.ToLower(CultureInfo.InvariantCulture) == "scriptbox")
                                     {
                                         // The value is cached before the service confirms it, so a
                                         // failed send still leaves the new value in the local
@@ -192,14 +202,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Setting.Send", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;

@@ -74,14 +74,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.AppendLog", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -120,14 +125,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.Close", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -165,14 +175,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 CacheScriptBoxSetting.GetSetting(CacheApplication.LocalMsgBus),
                                 "scriptbox");
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.CloseRemoteChannel", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -207,14 +222,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 "CpuUsage", location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.CpuUsage", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -247,14 +267,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 "MachineName", location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.MachineName", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -288,14 +313,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 "PhysicalMemory", location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.PhysicalMemory", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -333,14 +363,19 @@ namespace FenroVik.ScriptBox.SBapi
                             if (!isValid) result = value;
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.ProcessorTime", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -377,14 +412,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.GetAssemblyList", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -418,14 +458,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.GetMessageList", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -459,14 +504,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.GetScriptList", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -502,14 +552,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.GetSettingList", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -546,14 +601,19 @@ namespace FenroVik.ScriptBox.SBapi
                             result = InterfaceClient.WcfSetting2("Send", CacheApplication.RemoteMsgBus, channelName, "scriptbox");
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.OpenRemoteChannel", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -587,14 +647,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 "ScriptCount", location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.System.ScriptCount", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;

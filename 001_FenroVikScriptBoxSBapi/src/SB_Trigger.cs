@@ -58,14 +58,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 "Count", location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Trigger.Count", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -112,14 +117,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Trigger.Delete", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -158,14 +168,19 @@ namespace FenroVik.ScriptBox.SBapi
                                 location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Trigger.Purge", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -233,14 +248,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Trigger.RunScript", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
@@ -286,14 +306,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-
-                    Monitor.Exit(mutex);
                 }
             }
             catch (Exception error)
             {
                 FileIO.SystemExceptionLog("ScriptBox.Trigger.Send", error);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(mutex))
+                {
+                    Monitor.Exit(mutex);
+                }
             }
 
             return result;
