@@ -165,5 +165,22 @@ public class ApiTests
         CacheScriptBoxSetting.Add(CacheApplication.RemoteMsgBus, "net.tcp://localhost:18913/Nobody");
         Assert.False(SB_Setting.Send("Unreachable", "value", "client"));
         Assert.Contains(CacheMessage.GetList, line => line.Contains(C._scriptBoxSetting));
+        Assert.Equal(C.InterfaceErr, CacheApplication.RemoteMsgBusStatus);
+
+        // A call that then reaches the remote bus sets its status back, and the local one stays.
+        CacheApplication.LocalMsgBusStatus = C.TimedOut;
+        CacheScriptBoxSetting.Add(CacheApplication.RemoteMsgBus, CacheScriptBoxSetting.GetSetting(CacheApplication.LocalMsgBus));
+        Assert.True(SB_Setting.Send("Reachable", "value", "client"));
+        Assert.Equal(C.OK, CacheApplication.RemoteMsgBusStatus);
+        Assert.Equal(C.TimedOut, CacheApplication.LocalMsgBusStatus);
+        CacheApplication.LocalMsgBusStatus = C.OK;
+    }
+
+    [Fact]
+    public void TheBusOpensAgainAfterItIsClosed()
+    {
+        RemoteServer.CloseWcfServer();
+        Assert.False(RemoteServer.CheckForLocalChannel());
+        Engine.StartBus();
     }
 }

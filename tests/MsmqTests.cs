@@ -17,7 +17,11 @@ public class MsmqTests
         Assert.True(SB_MSMQ.Send("third"));
         SB_MSMQ.Purge();
         Assert.Throws<System.Messaging.MessageQueueException>(() => SB_MSMQ.Peek());
+        Assert.Throws<System.Messaging.MessageQueueException>(() => SB_MSMQ.Receive());
+        // Neither failed read keeps the queue's lock: another thread still sends.
+        Assert.True(Engine.OnAnotherThread(() => SB_MSMQ.Send("from another thread")));
         SB_MSMQ.Delete();
+        Assert.False(SB_MSMQ.Send("after delete"));
         SB_MSMQ.Close();
         Assert.False(SB_MSMQ.Send("after close"));
     }

@@ -74,7 +74,7 @@ namespace FenroVik.ScriptBox.SBapi
                     theChannel.MaxBufferSize = 2048;
                     theChannel.MaxReceivedMessageSize = 2048L;
                     theChannel.MaxBufferPoolSize = 40960L;
-                    isRunning = _ServiceHost != null;
+                    isRunning = _ServiceHost != null && _ServiceHost.State == CommunicationState.Opened;
                     if (!isRunning)
                     {
                         _ServiceHost = new ServiceHost(typeof(RemoteServiceClass));
@@ -109,6 +109,10 @@ namespace FenroVik.ScriptBox.SBapi
                 if (_ServiceHost != null && _ServiceHost.State != CommunicationState.Faulted)
                 {
                     _ServiceHost.Close();
+                }
+                else if (_ServiceHost != null)
+                {
+                    _ServiceHost.Abort();
                 }
             }
             catch (Exception ex)
@@ -623,13 +627,19 @@ namespace FenroVik.ScriptBox.SBapi
                             InterfaceClient.WcfConsole(LanguageSys.Common, theMessage, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxConsolePurge), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
         }
         /// <summary>
@@ -649,12 +659,18 @@ namespace FenroVik.ScriptBox.SBapi
                 if (ignoreComponent)
                 {
                     receive = CacheConsole.Get();
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxConsolePurge), ex);
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return receive;
         }
@@ -695,13 +711,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfMessage(LanguageSys.Common, theMessage, false, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMessageIsEmpty), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -727,13 +749,19 @@ namespace FenroVik.ScriptBox.SBapi
                     {
                         status = InterfaceClient.WcfMessage(MsgDefault.WcfMessageEmpty, string.Empty, true, location.ToLower(CultureInfo.CurrentCulture));
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMessagePurge), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -776,13 +804,19 @@ namespace FenroVik.ScriptBox.SBapi
                         _Msmq = null;
                         _QueueName = null;
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMSMQClose), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
         }
         /// <summary>
@@ -804,14 +838,21 @@ namespace FenroVik.ScriptBox.SBapi
                     {
                         Purge();
                         MessageQueue.Delete(_QueueName);
+                        Close();
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMSMQDelete), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
         }
         /// <summary>
@@ -834,6 +875,7 @@ namespace FenroVik.ScriptBox.SBapi
                     ignoreComponent = Validation.CheckString(msgQueue, 200);
                     if (ignoreComponent)
                     {
+                        Close();
                         ignoreComponent = MessageQueue.Exists(msgQueue);
                         if (ignoreComponent)
                         {
@@ -850,13 +892,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = true;
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMSMQOpen), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -888,7 +936,6 @@ namespace FenroVik.ScriptBox.SBapi
                             peek = theMessage.Body.ToString();
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
@@ -898,6 +945,10 @@ namespace FenroVik.ScriptBox.SBapi
             }
             finally
             {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
                 ignoreComponent = (theMessage != null);
                 if (ignoreComponent)
                 {
@@ -925,13 +976,19 @@ namespace FenroVik.ScriptBox.SBapi
                     {
                         _Msmq.Purge();
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxMSMQPurge), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
         }
         /// <summary>
@@ -962,7 +1019,6 @@ namespace FenroVik.ScriptBox.SBapi
                             receive = theMessage.Body.ToString();
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
@@ -972,6 +1028,10 @@ namespace FenroVik.ScriptBox.SBapi
             }
             finally
             {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
                 ignoreComponent = theMessage != null;
                 if (ignoreComponent)
                 {
@@ -1009,7 +1069,6 @@ namespace FenroVik.ScriptBox.SBapi
                             status = true;
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
@@ -1019,6 +1078,10 @@ namespace FenroVik.ScriptBox.SBapi
             }
             finally
             {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
                 ignoreComponent = msg != null;
                 if (ignoreComponent)
                 {
@@ -1064,13 +1127,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Delete, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptDelete), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1101,13 +1170,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Exist, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptExists), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1138,13 +1213,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Is_Running, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptIsRunning), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1175,13 +1256,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Kill, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptKill), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1212,13 +1299,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_New, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptNew), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1254,13 +1347,19 @@ namespace FenroVik.ScriptBox.SBapi
                             }
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptRun), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1298,13 +1397,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Send, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptSend), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }
@@ -1335,13 +1440,19 @@ namespace FenroVik.ScriptBox.SBapi
                             status = InterfaceClient.WcfScript(ScriptBoxService.Script_Update, theFile, 0, location.ToLower(CultureInfo.CurrentCulture));
                         }
                     }
-                    Monitor.Exit(_Locker);
                 }
             }
             catch (Exception ex)
             {
                 FileIO.SystemExceptionLog(Dictionary.ScriptBoxMessage(DictionaryIndex.ScriptBoxScriptUpdate), ex);
                 throw;
+            }
+            finally
+            {
+                if (Monitor.IsEntered(_Locker))
+                {
+                    Monitor.Exit(_Locker);
+                }
             }
             return status;
         }

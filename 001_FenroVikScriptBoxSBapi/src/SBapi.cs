@@ -38,12 +38,14 @@ namespace FenroVik.ScriptBox.SBapi
                     timeOut = !Monitor.TryEnter(objLock, 5000);
 
                     // Proxy can still be null here when the failure came from reading the setting
-                    // or from creating the service. The cast then throws a NullReferenceException,
-                    // which the inner catch turns into a plain log entry.
+                    // or from creating the service; there is then nothing to abort.
                     if (!timeOut)
                     {
                         // Detect unexpected termination condition of client connector.
-                        ((ICommunicationObject)proxy).Abort();
+                        if (proxy != null)
+                        {
+                            ((ICommunicationObject)proxy).Abort();
+                        }
 
                         // Update the status message.
                         if (location == C._local)
@@ -79,6 +81,21 @@ namespace FenroVik.ScriptBox.SBapi
         }
 
         /// <summary>
+        /// Records the status of a call for the subsystem chosen by location, as HandleWcfError does.
+        /// </summary>
+        private static void SetStatus(string location, string status)
+        {
+            if (location == C._local)
+            {
+                CacheApplication.LocalMsgBusStatus = status;
+            }
+            else
+            {
+                CacheApplication.RemoteMsgBusStatus = status;
+            }
+        }
+
+        /// <summary>
         /// A WCF client interface function to manage the remote console.
         /// </summary>
         /// <param name="theFunction">a WCF function [ADD].</param>
@@ -86,8 +103,7 @@ namespace FenroVik.ScriptBox.SBapi
         /// <param name="location">location of your ScriptBox subsystem. Omit or use 'loc_local' for local or 'loc_remote' for remote subsystem.</param>
         public static void WcfConsole(string theFunction, string theName, string location)
         {
-            // Stays null until CreateWcfService returns, and HandleWcfError relies on the inner
-            // catch to cope with a null proxy.
+            // Stays null until CreateWcfService returns; HandleWcfError then aborts nothing.
             IRemoteService proxy = null;
 
             try
@@ -119,7 +135,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -180,7 +196,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -302,7 +318,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -357,7 +373,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -419,7 +435,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -473,7 +489,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -526,7 +542,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -584,7 +600,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -644,7 +660,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -705,7 +721,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -770,7 +786,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -826,7 +842,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -881,7 +897,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -936,7 +952,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -991,7 +1007,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -1043,7 +1059,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
@@ -1113,7 +1129,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 
                 // Update the status message.
-                CacheApplication.LocalMsgBusStatus = C.OK;
+                SetStatus(location, C.OK);
             }
             catch (CommunicationException ex)
             {
