@@ -63,6 +63,14 @@ public class EngineTests
     }
 
     [Fact]
+    public void AFailingScriptsDomainIsReleased()
+    {
+        string script = Engine.Script("Throws.cs", "throw new InvalidOperationException(\"script failed\");");
+        using (Engine engine = new Engine("console", script))
+            Assert.Contains("_2123331109", engine.WaitFor("script failed", "_2123331109"));
+    }
+
+    [Fact]
     public void VbScriptRunsAndItsResultIsStored()
     {
         string script = Engine.ScriptFile("VbJob.vb", "Namespace ScriptBox\nPublic Class Script\nInherits System.MarshalByRefObject\nImplements FenroVik.ScriptBox.SBapi.IRemoteInterface\n"

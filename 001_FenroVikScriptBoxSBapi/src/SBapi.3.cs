@@ -222,6 +222,7 @@ namespace FenroVik.ScriptBox.SBapi
             bool error = false;
             string internalDomainNumber = string.Empty;
             object retvalue = null;
+            AppDomain domain = null;
             try
                 {
                 info = new AppDomainSetup();
@@ -231,7 +232,7 @@ namespace FenroVik.ScriptBox.SBapi
                 info.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 evidence = AppDomain.CurrentDomain.Evidence;
                 internalDomainNumber = CacheDomains.Get();
-                AppDomain domain = AppDomain.CreateDomain(internalDomainNumber, evidence, info);
+                domain = AppDomain.CreateDomain(internalDomainNumber, evidence, info);
                 domain.AssemblyResolve += new ResolveEventHandler(ScriptEngine.AssemblyResolver);
                 // first we need a file name and a unique number for the domain
                 bool loadLibary = this.Load(theFile, internalDomainNumber);
@@ -282,6 +283,12 @@ namespace FenroVik.ScriptBox.SBapi
                 }
 			finally
 				{
+				// a domain still loaded after a failed compile or a failing script is released here
+				if (domain != null && error != true)
+					{
+					CacheDomainWatcher.RemoveDomain(domain);
+					AppDomain.Unload(domain);
+					}
 				set_Cleanup(theFile, internalDomainNumber, error);
 				}
             return retvalue;
@@ -330,9 +337,9 @@ namespace FenroVik.ScriptBox.SBapi
             Assembly returnObject;
             try
                 {
-				if (args.Name.IndexOf("version", StringComparison.CurrentCulture) >= 0)
+				if (args.Name.IndexOf(", version", StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-					filepath = Application.StartupPath + "\\bin\\" + args.Name.Substring(0, args.Name.IndexOf("version", StringComparison.CurrentCulture)) + ".dll";
+					filepath = Application.StartupPath + "\\bin\\" + args.Name.Substring(0, args.Name.IndexOf(", version", StringComparison.OrdinalIgnoreCase)) + ".dll";
 					}
 				else
 					{
@@ -344,7 +351,7 @@ namespace FenroVik.ScriptBox.SBapi
                 }
             finally 
                 {
-                returnObject = Assembly.LoadFrom(filepath);
+                returnObject = File.Exists(filepath) ? Assembly.LoadFrom(filepath) : null;
                 }
             return returnObject;
 			}
