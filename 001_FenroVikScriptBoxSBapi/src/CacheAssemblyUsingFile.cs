@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using System.Security.Cryptography;
@@ -50,7 +51,8 @@ namespace FenroVik.ScriptBox.SBapi
     {
      if (!Monitor.TryEnter(syncRoot, 5000))
       return null;
-     Collection<string> theResult = files;
+     // A copy, so a caller's enumeration is not broken by a later Add.
+     Collection<string> theResult = new Collection<string>(new List<string>(files));
      Monitor.Exit(syncRoot);
      return theResult;
     }

@@ -153,8 +153,10 @@ namespace FenroVik.ScriptBox.SBapi
                     {
                         if (triggerList[i].dq())
                         {
-                            CacheDragAndDropFile.Add(triggerList[i].dn(), triggerList[i].dp());
-                            triggerList[i].dm(false);
+                            if (CacheDragAndDropFile.Add(triggerList[i].dn(), triggerList[i].dp()))
+                            {
+                                triggerList[i].dm(false);
+                            }
                         }
                     }
 

@@ -48,6 +48,7 @@ namespace FenroVik.ScriptBox.SBapi
             finally
             {
                 currentCpuUsage = -1;
+                cpuCounter.Dispose();
             }
             
         }

@@ -325,6 +325,9 @@ namespace FenroVik.ScriptBox.SBapi
 			}
 			catch (Exception ex)
 			{
+				// A failed copy does not leave the system in the busy state set above.
+				if (CacheSystem.GetSystemState == y.y (-2123333632))
+					CacheSystem.SetSystemState (y.y (-2123330523));
 				SystemExceptionLog (y.y (-2123333449), ex);
 			}
 			finally
