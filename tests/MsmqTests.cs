@@ -7,7 +7,6 @@ public class MsmqTests
     public void QueueSendPeekReceivePurgeDelete()
     {
         Assert.True(SB_MSMQ.Open(@".\private$\sbapi-tests"));
-        SB_MSMQ.Purge();
         Assert.True(SB_MSMQ.Send("first"));
         Assert.True(SB_MSMQ.Send("second"));
         Assert.False(SB_MSMQ.Send(new string('x', 201)));
