@@ -48,16 +48,7 @@ namespace FenroVik.ScriptBox.SBapi
                         }
 
                         // Update the status message.
-                        if (location == C._local)
-                        {
-                            // Local ScriptBox subsystem.
-                            CacheApplication.LocalMsgBusStatus = status;
-                        }
-                        else
-                        {
-                            // Remote ScriptBox subsystem.
-                            CacheApplication.RemoteMsgBusStatus = status;
-                        }
+                        SetStatus(location, status);
 
                         // Log the error.
                         FileIO.SystemExceptionLog(methodName, ex);
@@ -81,7 +72,8 @@ namespace FenroVik.ScriptBox.SBapi
         }
 
         /// <summary>
-        /// Records the status of a call for the subsystem chosen by location, as HandleWcfError does.
+        /// Records the status of a call for the local ScriptBox subsystem when location is C._local,
+        /// else for the remote one.
         /// </summary>
         private static void SetStatus(string location, string status)
         {
